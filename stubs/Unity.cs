@@ -4,8 +4,8 @@ using System.Reflection;
 
 namespace UnityEngine
 {
-    public enum HideFlags { None = 0, HideAndDontSave = 61 }
-    public enum QueryTriggerInteraction { UseGlobal, Ignore, Collide }
+    public enum HideFlags { HideAndDontSave = 61 }
+    public enum QueryTriggerInteraction { Ignore = 1 }
 
     public class Object
     {
