@@ -81,9 +81,9 @@ namespace UnityEngine
 
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask, QueryTriggerInteraction queryTriggerInteraction)
         {
-            var distances = floorHeights.Select(h => (h - origin.y) / direction.y).Where(d => d >= 0 && d <= maxDistance);
-            hitInfo = new RaycastHit { point = origin + direction * distances.DefaultIfEmpty(-1).Min() };
-            return distances.Any();
+            var distance = floorHeights.Select(h => (h - origin.y) / direction.y).Where(d => d >= 0 && d <= maxDistance).DefaultIfEmpty(float.NaN).Min();
+            hitInfo = new RaycastHit { point = origin + direction * distance };
+            return !float.IsNaN(distance);
         }
     }
 
