@@ -11,7 +11,7 @@ using Object = UnityEngine.Object;
 
 
 [HarmonyPatch(typeof(NetworkManager))]
-internal static class NetworkPrefabPatch2
+internal static class NetworkPrefabPatch
 {
     private static readonly string MOD_GUID = "VelneVex.SimpleMimicRevive";
 
