@@ -22,17 +22,17 @@ internal static class NetworkPrefabPatch
         // Registered once the NetworkManager singleton exists, so the prefab is known before any
         // session starts; hidden and kept across scene loads so it never shows up or gets
         // destroyed.
-        var staller = new GameObject(MOD_GUID + " Prefab");
-        staller.hideFlags |= HideFlags.HideAndDontSave;
-        Object.DontDestroyOnLoad(staller);
+        var prefab = new GameObject(MOD_GUID + " Prefab");
+        prefab.hideFlags |= HideFlags.HideAndDontSave;
+        Object.DontDestroyOnLoad(prefab);
 
-        var networkObject = staller.AddComponent<NetworkObject>();
+        var networkObject = prefab.AddComponent<NetworkObject>();
         // The hash is derived from the mod GUID, so every client computes the same id and the
         // prefab matches across the network.
-        var networkObjectId = typeof(NetworkObject).GetField("GlobalObjectIdHash", BindingFlags.NonPublic | BindingFlags.Instance);
-        networkObjectId.SetValue(networkObject, MurMurHash(MOD_GUID));
+        var hashField = typeof(NetworkObject).GetField("GlobalObjectIdHash", BindingFlags.NonPublic | BindingFlags.Instance);
+        hashField.SetValue(networkObject, MurMurHash(MOD_GUID));
 
-        NetworkManager.Singleton.PrefabHandler.AddNetworkPrefab(staller);
+        NetworkManager.Singleton.PrefabHandler.AddNetworkPrefab(prefab);
     }
 
 
