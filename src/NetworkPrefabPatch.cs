@@ -30,13 +30,13 @@ internal static class NetworkPrefabPatch
         // The hash is derived from the mod GUID, so every client computes the same id and the
         // prefab matches across the network.
         var hashField = typeof(NetworkObject).GetField("GlobalObjectIdHash", BindingFlags.NonPublic | BindingFlags.Instance);
-        hashField.SetValue(networkObject, MurMurHash(MOD_GUID));
+        hashField.SetValue(networkObject, GetHash(MOD_GUID));
 
         NetworkManager.Singleton.PrefabHandler.AddNetworkPrefab(prefab);
     }
 
 
-    internal static uint MurMurHash(string value)
+    internal static uint GetHash(string value)
     {
         // Folds characters as current * 31 XOR c, wrapping in int before the uint cast; a null
         // string yields 0.

@@ -66,7 +66,7 @@ public class PluginTests
         Assert.Equal("VelneVex.SimpleMimicRevive Prefab", prefab.name);
         Assert.Equal(HideFlags.HideAndDontSave, prefab.hideFlags);
         Assert.True(prefab.keptOnLoad);
-        Assert.Equal(0u, NetworkPrefabPatch.MurMurHash(null));
+        Assert.Equal(0u, NetworkPrefabPatch.GetHash(null));
     }
 
     [Fact]
