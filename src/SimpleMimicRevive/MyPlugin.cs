@@ -131,7 +131,7 @@ public class MyPlugin : BaseUnityPlugin
 
         if (type == null)
         {
-            Logger.LogWarning($"Could not find Masked EnemyType??");
+            Logger.LogWarning("Could not find Masked EnemyType??");
             return;
         }
         
