@@ -13,7 +13,7 @@ using Object = UnityEngine.Object;
 [HarmonyPatch(typeof(NetworkManager))]
 internal static class NetworkPrefabPatch
 {
-    private static readonly string MOD_GUID = "VelneVex.SimpleMimicRevive";
+    private static readonly string MOD_GUID = SimpleMimicRevive.PluginInfo.modGUID;
 
     [HarmonyPostfix]
     [HarmonyPatch(nameof(NetworkManager.SetSingleton))]
